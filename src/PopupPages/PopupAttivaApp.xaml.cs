@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Converters.TypeConverters;
 using Rg.Plugins.Popup.Pages;
 using System;
 using System.Linq;

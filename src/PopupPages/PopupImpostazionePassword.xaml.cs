@@ -1,7 +1,6 @@
 using IXVOFEN.Data;
 using IXVOFEN.Extensions;
 using IXVOFEN.Interfaces;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;

@@ -26,6 +26,12 @@ namespace IXVOFEN.Views
         private const int NumberOfTapsRequired = 10;
         private const int ToleranceInMs = 1000;
 
+        /// <summary>
+        /// The home page that receives the incoming SMS: only the newest one, so a reply is
+        /// handled once.
+        /// </summary>
+        private static HomePage paginaInAscolto;
+
         #endregion
 
         #region Constructors
@@ -38,6 +44,12 @@ namespace IXVOFEN.Views
             // selected here.
             BindingContext = ViewModel = VariabiliGlobali.MyDispositiviViewModelGlobal;
             InizializzaPagina();            
+
+            var sms = DependencyService.Get<IIncomingMessageReceiver>();
+            if (paginaInAscolto != null)
+                sms.IncomingMessageReceived -= paginaInAscolto.OnIncomingMessageReceived;
+            sms.IncomingMessageReceived += OnIncomingMessageReceived;
+            paginaInAscolto = this;
         }
         #endregion
 

@@ -32,10 +32,13 @@ namespace IXVOFEN.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();   
+            VariabiliGlobali.PaginaStatoCentraleVisualizzata = true;
+            RichiediPermessiNecessari();
         }
         protected override void OnDisappearing()
         {
             base.OnDisappearing();   
+            VariabiliGlobali.PaginaStatoCentraleVisualizzata = false;
         }
         #endregion
 
@@ -94,6 +97,9 @@ namespace IXVOFEN.Views
                     // The message goes to the unit's own number; a failure is reported with the
                     // full exception text.
                     CrossMessaging.Current.SmsMessenger.SendSms(ViewModel.Dispositivo.Numero, smsDaInviare);            
+                    // The page shows the wait, then the reply; false means none came in time.
+                    if (!await ViewModel.InAttesaDiRispostaCentrale())
+                        "La centrale non ha risposto...".ToToast(ToastNotificationType.Info, null);
                 }
                 catch (Exception ex)
                 {

@@ -1,0 +1,7 @@
+namespace IXVOFEN.Interfaces
+{
+    public interface ICloseApp
+    {
+        void ChiudiApp();
+    }
+}
