@@ -147,9 +147,10 @@ namespace IXVOFEN.Tests
             var telefono = new Telefono();
             telefono.Centrale();
 
-            var schermo = telefono.Usa("tap Casa", "tap Uscita", "tap Sì", "sms 3339999999 Altro", "sms +393331234567 Uscita attiva");
+            var schermo = telefono.Usa("tap Casa", "tap Uscita", "tap Sì", "sms 3339999999 Altro", "sms +393331234567 Uscita attiva",
+                "back", "sms 3331234567 Di nuovo");
 
-            Assert.Matches("(?s)Invio comando - Uscita\\? \\(Sì\\) \\(No\\).*SMS a 3331234567: 1234 OUT 1234\n.*In attesa di risposta dalla centrale\\.\\.\\.\n.*> sms 3339999999 Altro\n.*In attesa di risposta.*> sms \\+393331234567.*Uscita attiva\n\\d\\d/\\d\\d/\\d{4} \\d\\d:\\d\\d:\\d\\d\n- Stato", schermo);
+            Assert.Matches("(?s)Invio comando - Uscita\\? \\(Sì\\) \\(No\\).*SMS a 3331234567: 1234 OUT 1234\n.*In attesa di risposta dalla centrale\\.\\.\\.\n.*> sms 3339999999 Altro\n.*In attesa di risposta.*> sms \\+393331234567.*Uscita attiva\n\\d\\d/\\d\\d/\\d{4} \\d\\d:\\d\\d:\\d\\d\n- Stato.*> back\n=== Gestione.*> sms 3331234567 Di nuovo\n=== Casa - Comandi ===\n.*Di nuovo\n", schermo);
         }
 
         [Fact]
