@@ -62,16 +62,15 @@ namespace IXVOFEN.Host
         public void Esegui(string input)
         {
             Console.WriteLine("> " + input);
-            var parti = input.Split(' ', 2);
-            var resto = parti.Length > 1 ? parti[1] : "";
+            var (comando, resto) = Dividi(input);
             ui.Esegui(() =>
             {
-                switch (parti[0])
+                switch (comando)
                 {
                     case "tap": Tocca(resto); break;
                     case "type":
-                        var numeroETesto = resto.Split(' ', 2);
-                        campi[int.Parse(numeroETesto[0]) - 1].Text = numeroETesto.Length > 1 ? numeroETesto[1] : "";
+                        var (numero, testo) = Dividi(resto);
+                        campi[int.Parse(numero) - 1].Text = testo;
                         break;
                     case "toggle":
                         var interruttore = interruttori[int.Parse(resto) - 1];
@@ -98,13 +97,13 @@ namespace IXVOFEN.Host
                         inBackground = false;
                         break;
                     case "sms":
-                        var numeroEMessaggio = resto.Split(' ', 2);
+                        var (mittente, messaggio) = Dividi(resto);
                         IncomingMessageReceived?.Invoke(this, new IncomingMessageEventArgs
                         {
                             MessaggioInEntrata = new MessaggioInEntrata
                             {
-                                Mittente = numeroEMessaggio[0],
-                                TestoMessaggio = numeroEMessaggio.Length > 1 ? numeroEMessaggio[1] : "",
+                                Mittente = mittente,
+                                TestoMessaggio = messaggio,
                                 Data = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss")
                             }
                         });
@@ -113,6 +112,15 @@ namespace IXVOFEN.Host
                 }
             });
             Attendi();
+        }
+
+        /// <summary>
+        /// The first word of an input and the rest of it.
+        /// </summary>
+        static (string, string) Dividi(string testo)
+        {
+            var parti = testo.Split(' ', 2);
+            return (parti[0], parti.Length > 1 ? parti[1] : "");
         }
 
         MasterDetailPage Radice => (MasterDetailPage)app.MainPage;
