@@ -267,6 +267,8 @@ namespace IXVOFEN.Host
                 case ListView elenco:
                     if (elenco.IsPullToRefreshEnabled)
                         elencoAggiornabile = elenco;
+                    if (elenco.IsRefreshing)
+                        schermo.AppendLine("(aggiornamento in corso...)");
                     var celle = ((ITemplatedItemsView<Cell>)elenco).TemplatedItems.ToList();
                     for (int i = 0; i < celle.Count; i++)
                         DisegnaRiga(elenco, i, celle[i], schermo);

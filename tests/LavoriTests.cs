@@ -95,6 +95,14 @@ namespace IXVOFEN.Tests
             Assert.Matches("(?s)HUD: Download modelli in corso.*HUD chiuso.*- Centrale GSM 8 zone.*> pull\nHUD: Download in corso.*> tap Centrale GSM 4 zone\n=== Nuovo dispositivo.*Centrale GSM 4 zone.*- \\{1: ON\\} \\| Stato centrale", schermo);
             Assert.Equal(3, telefono.Db.GetModelli().Count);
             Assert.Equal("OUT1 ON xxxx", telefono.Db.GetDispositivi()[0].Modello.ListaComandi[1].SmsDaInviare);
+
+            // The server is gone: the failed download is a toast, and the list is not left refreshing.
+            server.Dispose();
+            telefono.Db.SalvaListaModelli(new List<Models.Modello>());
+            schermo = telefono.Usa("hold Casa Modifica", "tap Centrale GSM 4 zone", "pull");
+            Assert.Matches("(?s)> tap Centrale GSM 4 zone\n.*TOAST: Connection refused.*> pull\n.*TOAST: Connection refused", schermo);
+            Assert.DoesNotContain("ERRORE", schermo);
+            Assert.DoesNotContain("aggiornamento in corso", schermo);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using IXVOFEN.Views;
 using System.Net.Http;
 using Newtonsoft.Json;
 using IXVOFEN.Data;
+using IXVOFEN.Extensions;
 
 namespace IXVOFEN.ViewModels
 {
@@ -146,11 +147,17 @@ namespace IXVOFEN.ViewModels
                 return new Command(async () =>
                 {
                     IsRefreshing = true;
-                    using (var HUD = new HUD("Download in corso..."))
+                    try
                     {
-                        // If the download throws, IsRefreshing stays true because the reset below
-                        // is skipped; the HUD is still disposed.
-                        await GetModelliDaServer(VariabiliGlobali.urlDownloadModelli);
+                        using (var HUD = new HUD("Download in corso..."))
+                        {
+                            await GetModelliDaServer(VariabiliGlobali.urlDownloadModelli);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed download is shown as a toast; the reset below still runs.
+                        ex.Message.ToToast();
                     }
                     IsRefreshing = false;
                 });

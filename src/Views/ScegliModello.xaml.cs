@@ -4,6 +4,7 @@ namespace IXVOFEN.Views {
     using System.Runtime.CompilerServices;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
+    using IXVOFEN.Extensions;
     
     
     [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
@@ -40,8 +41,8 @@ namespace IXVOFEN.Views {
         }
 
         /// <summary>
-        /// async void: exceptions from the download are not observed by the constructor, and the
-        /// constructor returns before the download finishes.
+        /// async void: the constructor returns before the download finishes; a failed download
+        /// shows its error as a toast.
         /// </summary>
         private async void InizializzaPagina()
         {
@@ -51,9 +52,17 @@ namespace IXVOFEN.Views {
             // is shown as is and never checked against the server here.
             if(ViewModel.ListaModelli.Count == 0)
             {
-                using(new Interfaces.HUD("Download modelli in corso..."))
+                try
                 {
-                    await VariabiliGlobali.MyDispositiviViewModelGlobal.GetModelliDaServer(VariabiliGlobali.urlDownloadModelli);
+                    using(new Interfaces.HUD("Download modelli in corso..."))
+                    {
+                        await VariabiliGlobali.MyDispositiviViewModelGlobal.GetModelliDaServer(VariabiliGlobali.urlDownloadModelli);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A failed download is shown as a toast, and the list below still gets its handler.
+                    ex.Message.ToToast();
                 }
             }
             
