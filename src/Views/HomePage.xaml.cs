@@ -261,9 +261,9 @@ namespace IXVOFEN.Views
                         ex.Message.ToToast();
                     }
                     
-                    // Clears the state whatever the outcome, so a failed rebuild does not leave
-                    // the counter at the limit.
-                    NumberOfTaps = 0;
+                    // Back to the starting state whatever the outcome, so a failed rebuild does
+                    // not leave the counter at the limit.
+                    NumberOfTaps = 1;
                     LastTap = null;
 
                     return;
