@@ -96,7 +96,7 @@ namespace IXVOFEN.PopupPages
                 }
                 else
                 {
-                    if (passwordUsoApp.Text.Length >= 4)
+                    if (passwordUsoApp.Text.Trim().Length >= 4)
                     {
                         //Salvo la password sul db
                         variabiliGlobali.passwordUsoApp = passwordUsoApp.Text.Trim();
