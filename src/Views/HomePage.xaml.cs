@@ -87,11 +87,11 @@ namespace IXVOFEN.Views
         {
             if (await DisplayAlert("Uscita", "Vuoi veramente uscire dall'app?", "Sì", "No"))
             {
-                ICloseApp DependencyService = Xamarin.Forms.DependencyService.Get<ICloseApp>();
+                ICloseApp closeApp = DependencyService.Get<ICloseApp>();
 
-                if (DependencyService != null)
+                if (closeApp != null)
                 {
-                    DependencyService.ChiudiApp();
+                    closeApp.ChiudiApp();
                 }
             }
         }
@@ -208,7 +208,7 @@ namespace IXVOFEN.Views
                     if (VariabiliGlobali.AppInBackground)
                     {
                         var notifica = new Notifica() { Titolo = "Risposta Centrale", Testo = e.MessaggioInEntrata.TestoMessaggio, Data = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") };
-                        Xamarin.Forms.DependencyService.Get<INotification>().GeneraNotifica(notifica);
+                        DependencyService.Get<INotification>().GeneraNotifica(notifica);
                     }
                     else
                     {
@@ -247,7 +247,7 @@ namespace IXVOFEN.Views
                     {
                         App.db.RigeneraDB();
                         ViewModel.GetDispositivi();
-                        ("Database rigenerato").ToToast();
+                        "Database rigenerato".ToToast();
 
                         // After the rebuild the menu entry with Id 1 goes back to "Imposta
                         // Password".
