@@ -16,7 +16,7 @@ namespace IXVOFEN.Views
         {
             InitializeComponent( );
 
-            Detail = new MyNavigationPage((new HomePage(this)as Page));
+            Detail = new MyNavigationPage(new HomePage(this));
 
             MasterPage.ListView.ItemSelected += ListView_ItemSelected;
         }

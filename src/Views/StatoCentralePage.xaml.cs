@@ -72,7 +72,7 @@ namespace IXVOFEN.Views
                 {
                     // Any failure while handling a tap is shown as a toast rather than escaping
                     // the event handler.
-                    ex.Message.ToToast(ToastNotificationType.Info, null);
+                    ex.Message.ToToast(ToastNotificationType.Info);
                 }
             };
         }
@@ -99,7 +99,7 @@ namespace IXVOFEN.Views
                     CrossMessaging.Current.SmsMessenger.SendSms(ViewModel.Dispositivo.Numero, smsDaInviare);            
                     // The page shows the wait, then the reply; false means none came in time.
                     if (!await ViewModel.InAttesaDiRispostaCentrale())
-                        "La centrale non ha risposto...".ToToast(ToastNotificationType.Info, null);
+                        "La centrale non ha risposto...".ToToast(ToastNotificationType.Info);
                 }
                 catch (Exception ex)
                 {
@@ -111,7 +111,7 @@ namespace IXVOFEN.Views
         {
             try {
                 Device.OpenUri(new Uri("tel:" + VariabiliGlobali.NumeroAssistenza));
-            } catch (Exception ex) { ex.Message.ToToast(ToastNotificationType.Info, null); }
+            } catch (Exception ex) { ex.Message.ToToast(ToastNotificationType.Info); }
         }
         private async void RichiediPermessiNecessari()
         {
