@@ -204,9 +204,11 @@ namespace IXVOFEN.ViewModels
             return MessaggioRicevuto;
         }
         #endregion
-        #endregion CONSTRUCTOR
+        #endregion
+        #region CONSTRUCTOR
         public DispositiviViewModel()
         {
         }
+        #endregion
     }
 }
