@@ -149,7 +149,7 @@ namespace IXVOFEN.ViewModels
                     IsRefreshing = true;
                     try
                     {
-                        using (var HUD = new HUD("Download in corso..."))
+                        using (new HUD("Download in corso..."))
                         {
                             await GetModelliDaServer(VariabiliGlobali.urlDownloadModelli);
                         }
