@@ -75,8 +75,7 @@ namespace IXVOFEN.Views {
                     return;
                 }
 
-                Models.Modello tmp = ListViewModelli.SelectedItem as Models.Modello;
-                ViewModel.Dispositivo.Modello = tmp;
+                ViewModel.Dispositivo.Modello = ListViewModelli.SelectedItem as Models.Modello;
 
                 // Clearing the selection raises ItemSelected again with a null item, which the
                 // check above ignores; without the reset, picking the same model again would raise
@@ -98,47 +97,30 @@ namespace IXVOFEN.Views {
                 this.__InitComponentRuntime();
                 return;
             }
-            global::Xamarin.Forms.Xaml.BindingExtension p;
-            global::Xamarin.Forms.Xaml.BindingExtension p0;
-            global::Xamarin.Forms.Xaml.BindingExtension p1;
-            global::Xamarin.Forms.DataTemplate datatemplate;
-            global::Xamarin.Forms.ListView tbListViewModelli;
-            global::Xamarin.Forms.StackLayout stackLayout;
-            ScegliModello root = this;
             global::Xamarin.Forms.Internals.NameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
-            global::Xamarin.Forms.Internals.NameScope.SetNameScope(root, nameScope);
-            /* tbListViewModelli */
-            tbListViewModelli = new global::Xamarin.Forms.ListView(ListViewCachingStrategy.RecycleElement);
-            ((global::Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("ListViewModelli", tbListViewModelli);
-            if (tbListViewModelli.StyleId == null) {
-                tbListViewModelli.StyleId = "ListViewModelli";
+            global::Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            /* ListViewModelli */
+            ListViewModelli = new global::Xamarin.Forms.ListView(ListViewCachingStrategy.RecycleElement);
+            ((global::Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("ListViewModelli", ListViewModelli);
+            if (ListViewModelli.StyleId == null) {
+                ListViewModelli.StyleId = "ListViewModelli";
             }
-            ListViewModelli = tbListViewModelli;
-            root.SetValue(global::Xamarin.Forms.Page.TitleProperty, "Scegli il modello");
-            root.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.White);
+            this.SetValue(global::Xamarin.Forms.Page.TitleProperty, "Scegli il modello");
+            this.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.White);
             /* stackLayout*/
-            stackLayout = new global::Xamarin.Forms.StackLayout();
+            var stackLayout = new global::Xamarin.Forms.StackLayout();
             stackLayout.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.FillAndExpand);
             stackLayout.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness(15d, 15d));
-            tbListViewModelli.SetValue(global::Xamarin.Forms.ListView.SeparatorColorProperty, global::Xamarin.Forms.Color.Transparent);
-            tbListViewModelli.SetValue(global::Xamarin.Forms.ListView.HasUnevenRowsProperty, true);
-            p = new global::Xamarin.Forms.Xaml.BindingExtension();
-            p.Path = "ListaModelli";
-            global::Xamarin.Forms.BindingBase p0prov = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)p).ProvideValue(null);
-            tbListViewModelli.SetBinding(global::Xamarin.Forms.ListView.ItemsSourceProperty, p0prov);
-            tbListViewModelli.SetValue(global::Xamarin.Forms.ListView.IsPullToRefreshEnabledProperty, true);
-            p0 = new global::Xamarin.Forms.Xaml.BindingExtension();
-            p0.Path = "RefreshListaModelliCommand";
-            global::Xamarin.Forms.BindingBase p1prov = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)p0).ProvideValue(null);
-            tbListViewModelli.SetBinding(global::Xamarin.Forms.ListView.RefreshCommandProperty, p1prov);
-            p1 = new global::Xamarin.Forms.Xaml.BindingExtension();
-            p1.Path = "IsRefreshing";
-            global::Xamarin.Forms.BindingBase p2prov = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)p1).ProvideValue(null);
-            tbListViewModelli.SetBinding(global::Xamarin.Forms.ListView.IsRefreshingProperty, p2prov);
-            tbListViewModelli.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.White);
-            tbListViewModelli.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.FillAndExpand);
+            ListViewModelli.SetValue(global::Xamarin.Forms.ListView.SeparatorColorProperty, global::Xamarin.Forms.Color.Transparent);
+            ListViewModelli.SetValue(global::Xamarin.Forms.ListView.HasUnevenRowsProperty, true);
+            ListViewModelli.SetBinding(global::Xamarin.Forms.ListView.ItemsSourceProperty, "ListaModelli");
+            ListViewModelli.SetValue(global::Xamarin.Forms.ListView.IsPullToRefreshEnabledProperty, true);
+            ListViewModelli.SetBinding(global::Xamarin.Forms.ListView.RefreshCommandProperty, "RefreshListaModelliCommand");
+            ListViewModelli.SetBinding(global::Xamarin.Forms.ListView.IsRefreshingProperty, "IsRefreshing");
+            ListViewModelli.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.White);
+            ListViewModelli.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.FillAndExpand);
             /* datatemplate */
-            datatemplate = new global::Xamarin.Forms.DataTemplate(() => {
+            var datatemplate = new global::Xamarin.Forms.DataTemplate(() => {
                 /* grid */ 
                 var grid = new global::Xamarin.Forms.Grid();
                 grid.RowDefinitions.Add(new global::Xamarin.Forms.RowDefinition { Height = new GridLength(50, GridUnitType.Absolute)});
@@ -155,10 +137,7 @@ namespace IXVOFEN.Views {
                 var label = new global::Xamarin.Forms.Label();
                 label.SetValue(global::Xamarin.Forms.Grid.RowProperty, 0);
                 label.SetValue(global::Xamarin.Forms.Grid.ColumnProperty, 1);
-                p = new global::Xamarin.Forms.Xaml.BindingExtension();
-                p.Path = "Descrizione";
-                global::Xamarin.Forms.BindingBase label1prov = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)p).ProvideValue(null);
-                label.SetBinding(global::Xamarin.Forms.Label.TextProperty, label1prov);
+                label.SetBinding(global::Xamarin.Forms.Label.TextProperty, "Descrizione");
                 label.SetValue(global::Xamarin.Forms.Label.VerticalTextAlignmentProperty, global::Xamarin.Forms.TextAlignment.Center);
                 grid.Children.Add(label);
                 /* boxView */
@@ -167,7 +146,7 @@ namespace IXVOFEN.Views {
                 boxView.SetValue(global::Xamarin.Forms.Grid.ColumnProperty, 0);
                 boxView.SetValue(global::Xamarin.Forms.Grid.ColumnSpanProperty, 2);
                 boxView.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 1d);
-                boxView.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, new global::Xamarin.Forms.Color(0.7098039388656616, 0.03921568766236305, 0.03921568766236305, 1));
+                boxView.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.FromHex("#B50A0A"));
                 grid.Children.Add(boxView);
                 var viewCell = new ViewCell();
                 global::Xamarin.Forms.Internals.NameScope.SetNameScope(viewCell, new global::Xamarin.Forms.Internals.NameScope());
@@ -176,9 +155,9 @@ namespace IXVOFEN.Views {
             }
             );
         
-            tbListViewModelli.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, datatemplate);
-            stackLayout.Children.Add(tbListViewModelli);
-            root.SetValue(global::Xamarin.Forms.ContentPage.ContentProperty, stackLayout);
+            ListViewModelli.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, datatemplate);
+            stackLayout.Children.Add(ListViewModelli);
+            this.SetValue(global::Xamarin.Forms.ContentPage.ContentProperty, stackLayout);
         }
         
         private void __InitComponentRuntime() {
