@@ -7,7 +7,7 @@ namespace IXVOFEN.Views {
     using IXVOFEN.Extensions;
     
     
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\ScegliModello.xaml")]
     public class ScegliModello : global::Xamarin.Forms.ContentPage {
         
